@@ -1,5 +1,6 @@
 using NetworkIt;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices.WindowsRuntime;
 using Windows.Foundation;
@@ -67,36 +68,40 @@ namespace WindowsNetwork
         private async void client_MessageReceived(object sender, NetworkItMessageEventArgs e)
         {
                 // Network events can arrive off the UI thread, so text box updates are marshalled
-                // through the Dispatcher. Parsing happens inside the lambda, so a missing or
-                // non-numeric field throws there rather than in this handler.
+                // through the Dispatcher.
                 await Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () => {
                     if (e.ReceivedMessage.Name == "PointerPressed")
                     {
-                        // Double.Parse uses the current culture, so the sender and receiver must
-                        // agree on the decimal separator or the value fails to parse.
-                        double xPos = Double.Parse(e.ReceivedMessage.GetField("x"));
-                        double yPos = Double.Parse(e.ReceivedMessage.GetField("y"));
-                        // The cast to int truncates toward zero, so 12.9 shows as 12 and -0.5
-                        // shows as 0.
-                        MyTextBox.Text += "\n xPos = " + (int)xPos + ", yPos = " + (int)yPos;
+                        // Fields are read in the invariant culture that Message.AddField writes them
+                        // in; a pointer message with a missing or non-numeric x or y is passed over.
+                        if (Double.TryParse(e.ReceivedMessage.GetField("x"), NumberStyles.Float, CultureInfo.InvariantCulture, out double xPos)
+                            && Double.TryParse(e.ReceivedMessage.GetField("y"), NumberStyles.Float, CultureInfo.InvariantCulture, out double yPos))
+                        {
+                            // The cast to int truncates toward zero, so 12.9 shows as 12 and -0.5
+                            // shows as 0.
+                            MyTextBox.Text += "\n xPos = " + (int)xPos + ", yPos = " + (int)yPos;
+                        }
                     }
                     else if (e.ReceivedMessage.Name == "PointerReleased")
                     {
-                        double xPos = Double.Parse(e.ReceivedMessage.GetField("x"));
-                        double yPos = Double.Parse(e.ReceivedMessage.GetField("y"));
-                        MyTextBox.Text += "\n xPos = " + (int)xPos + ", yPos = " + (int)yPos;
+                        if (Double.TryParse(e.ReceivedMessage.GetField("x"), NumberStyles.Float, CultureInfo.InvariantCulture, out double xPos)
+                            && Double.TryParse(e.ReceivedMessage.GetField("y"), NumberStyles.Float, CultureInfo.InvariantCulture, out double yPos))
+                        {
+                            MyTextBox.Text += "\n xPos = " + (int)xPos + ", yPos = " + (int)yPos;
+                        }
                     }
                     else if (e.ReceivedMessage.Name == "PointerMoved")
                     {
-                        double xPos = Double.Parse(e.ReceivedMessage.GetField("x"));
-                        double yPos = Double.Parse(e.ReceivedMessage.GetField("y"));
-                        MyTextBox.Text += "\n xPos = " + (int)xPos + ", yPos = " + (int)yPos;
+                        if (Double.TryParse(e.ReceivedMessage.GetField("x"), NumberStyles.Float, CultureInfo.InvariantCulture, out double xPos)
+                            && Double.TryParse(e.ReceivedMessage.GetField("y"), NumberStyles.Float, CultureInfo.InvariantCulture, out double yPos))
+                        {
+                            MyTextBox.Text += "\n xPos = " + (int)xPos + ", yPos = " + (int)yPos;
+                        }
                     }
                     else
                     {
-                        // Any message that is not a pointer event ends up here, and the text comes
-                        // from e.ToString() rather than from the message fields.
-                        ServerTextBox.Text += "\n Server: " + e.ToString(); // if the message received doesnt add text to server textbox
+                        // Any message that is not a pointer event ends up here, shown by its name and fields.
+                        ServerTextBox.Text += "\n Server: " + e.ReceivedMessage.ToString(); // if the message received doesnt add text to server textbox
                     } });
         }
 

@@ -4,6 +4,7 @@
 // percent-encoded so that spaces, '=' and line breaks in a value survive.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net.Sockets;
 using System.Text;
@@ -85,10 +86,10 @@ namespace NetworkIt
 
         public string Name { get; }
 
-        // The value is kept as the text of its ToString(), in the current culture
+        // The value is kept as its text in the invariant culture, so peers of any culture read it alike
         public void AddField<T>(string key, T value)
         {
-            fields[key] = value.ToString();
+            fields[key] = Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         // The text of the field, or null where the message has none of that key
@@ -96,6 +97,17 @@ namespace NetworkIt
         {
             fields.TryGetValue(key, out string value);
             return value;
+        }
+
+        // The name and then each field as key=value, unencoded, for showing the message to a user
+        public override string ToString()
+        {
+            StringBuilder text = new StringBuilder(Name);
+            foreach (KeyValuePair<string, string> field in fields)
+            {
+                text.Append(' ').Append(field.Key).Append('=').Append(field.Value);
+            }
+            return text.ToString();
         }
 
         internal string ToLine()
