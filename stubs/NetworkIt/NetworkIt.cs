@@ -102,20 +102,20 @@ namespace NetworkIt
         // The name and then each field as key=value, unencoded, for showing the message to a user
         public override string ToString()
         {
-            StringBuilder text = new StringBuilder(Name);
-            foreach (KeyValuePair<string, string> field in fields)
-            {
-                text.Append(' ').Append(field.Key).Append('=').Append(field.Value);
-            }
-            return text.ToString();
+            return Join(part => part);
         }
 
         internal string ToLine()
         {
-            StringBuilder line = new StringBuilder(Uri.EscapeDataString(Name));
+            return Join(Uri.EscapeDataString);
+        }
+
+        private string Join(Func<string, string> encode)
+        {
+            StringBuilder line = new StringBuilder(encode(Name));
             foreach (KeyValuePair<string, string> field in fields)
             {
-                line.Append(' ').Append(Uri.EscapeDataString(field.Key)).Append('=').Append(Uri.EscapeDataString(field.Value));
+                line.Append(' ').Append(encode(field.Key)).Append('=').Append(encode(field.Value));
             }
             return line.ToString();
         }
